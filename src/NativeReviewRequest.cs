@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class NativeReviewRequest {
+
+	public static void RequestReview () {
+
+    }
+
+}
