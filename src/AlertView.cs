@@ -26,7 +26,7 @@ public class AlertView : ViewScript {
         base.Awake();
 	}
 
-    public void Setup(string titleText, string bodyText, string okText, string cancelText, System.Action okAction, System.Action cancelAction) {
+    public void Setup(string titleText, string bodyText, string okText, string cancelText, System.Action okAction, System.Action cancelAction = null) {
         title.text = titleText;
         body.text = bodyText;
 

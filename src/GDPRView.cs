@@ -5,8 +5,8 @@
  * and OK store 1 so the view never shows again.
  */
 using UnityEngine;
+using DigIt;
 using UnityEngine.Events;
-using BelveVik;
 
 public class GDPRView : ViewScript
 {

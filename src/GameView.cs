@@ -6,7 +6,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using DigIt;
-using Facebook.Unity;
 
 public class GameView : ViewScript {
 

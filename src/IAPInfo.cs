@@ -9,7 +9,7 @@ public class IAPInfo {
     public string title;
     public string description;
 
-    public IAPInfo(string product_id,bool consumable)
+    public IAPInfo(string product_id,bool consumable = true)
     {
         this.product_id = product_id;
         this.pack_name = product_id;

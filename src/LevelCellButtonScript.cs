@@ -5,6 +5,7 @@
  * the level's lock in the local database.
  */
 using UnityEngine;
+using DigIt;
 using UnityEngine.UI;
 
 public class LevelCellButtonScript : MonoBehaviour {

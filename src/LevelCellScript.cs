@@ -7,6 +7,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using DigIt;
 using UnityEngine.UI;
 
 public class LevelCellScript : LevelCellButtonScript

@@ -3,7 +3,6 @@ using System.Collections;
 using DigIt;
 using System.Collections.Generic;
 using System.Linq;
-using Facebook.Unity;
 using UnityEngine.EventSystems;
 
 public class SkipButton : MonoBehaviour, IDragHandler {

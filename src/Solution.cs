@@ -76,7 +76,7 @@ public class SolutionPlayback {
     public PlaybackAction action;
 
 
-    public SolutionPlayback(PlaybackItem item, int itemIndex, Vector2 pos, float angle, PlaybackAction action) {
+    public SolutionPlayback(PlaybackItem item, int itemIndex, Vector2 pos, float angle, PlaybackAction action = PlaybackAction.Default) {
 
         this.item=item;
         this.i=itemIndex;

@@ -1,7 +1,6 @@
 /*
- * Shared enums. Playback actions and item kinds are marked serializable, GameState lists the
- * game's views and error states, and the ClipperLib enums select the clipping operation, offset
- * end and join styles, fill rule and polygon role.
+ * Shared enums. Playback actions and item kinds are marked serializable, and GameState lists the
+ * game's views and error states. The clipping enums come with the ClipperLib package.
  */
 using UnityEngine;
 
@@ -14,46 +13,4 @@ public enum GameState
 {
     loading, mainView, stageView, shopView, settingsView, gameView, levelCompletedView,
     nextLevel, stageError
-}
-
-namespace ClipperLib
-{
-    public enum ClipType
-    {
-        ctIntersection,
-        ctUnion,
-        ctDifference,
-        ctXor
-    };
-    public enum EndType
-    {
-        etClosedPolygon,
-        etClosedLine,
-        etOpenButt,
-        etOpenSquare,
-        etOpenRound
-    };
-    public enum JoinType
-    {
-        jtSquare,
-        jtRound,
-        jtMiter
-    };
-    public enum PolyFillType
-    {
-        pftEvenOdd,
-        pftNonZero,
-        pftPositive,
-        pftNegative
-    };
-    public enum PolyType
-    {
-        ptSubject,
-        ptClip
-    };
-    /// <summary>
-    /// These two have no access modifier, so they are internal to the assembly.
-    /// </summary>
-    enum Direction { dRightToLeft, dLeftToRight };
-    enum EdgeSide { esLeft, esRight };
 }
