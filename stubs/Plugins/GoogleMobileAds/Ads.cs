@@ -1,0 +1,71 @@
+/*
+ * Stand-in for the mobile ads SDK (an ad service, not rebuilt): no network and nothing is drawn.
+ * Ads load at once; a shown rewarded video rewards at once; showing an ad closes it at once.
+ */
+using System;
+using System.Collections.Generic;
+
+namespace GoogleMobileAds.Api
+{
+    public class AdRequest
+    {
+        public readonly Dictionary<string, string> extras = new Dictionary<string, string>();
+
+        public class Builder
+        {
+            private readonly AdRequest request = new AdRequest();
+            public Builder AddExtra(string key, string value) { request.extras[key] = value; return this; }
+            public AdRequest Build() { return request; }
+        }
+    }
+
+    public class AdFailedToLoadEventArgs : EventArgs { public string Message; }
+
+    public class CustomNativeEventArgs : EventArgs { }
+
+    public class Reward : EventArgs { public string Type = "reward"; public double Amount = 1; }
+
+    public static class MobileAds
+    {
+        public static string appId;
+        public static void Initialize(string appId) { MobileAds.appId = appId; }
+    }
+
+    public class InterstitialAd
+    {
+        public event EventHandler<EventArgs> OnAdLoaded, OnAdClosed;
+        public readonly string adUnitId;
+        public AdRequest request;
+        bool loaded;
+
+        public InterstitialAd(string adUnitId) { this.adUnitId = adUnitId; }
+        public void LoadAd(AdRequest request) { this.request = request; loaded = true; OnAdLoaded?.Invoke(this, EventArgs.Empty); }
+        public bool IsLoaded() { return loaded; }
+        public void Show()
+        {
+            if (!loaded) return;
+            loaded = false;
+            OnAdClosed?.Invoke(this, EventArgs.Empty);
+        }
+    }
+
+    public class RewardedAd
+    {
+        public event EventHandler<EventArgs> OnAdLoaded, OnAdClosed;
+        public event EventHandler<Reward> OnUserEarnedReward;
+        public readonly string adUnitId;
+        public AdRequest request;
+        bool loaded;
+
+        public RewardedAd(string adUnitId) { this.adUnitId = adUnitId; }
+        public void LoadAd(AdRequest request) { this.request = request; loaded = true; OnAdLoaded?.Invoke(this, EventArgs.Empty); }
+        public bool IsLoaded() { return loaded; }
+        public void Show()
+        {
+            if (!loaded) return;
+            loaded = false;
+            OnUserEarnedReward?.Invoke(this, new Reward());
+            OnAdClosed?.Invoke(this, EventArgs.Empty);
+        }
+    }
+}
