@@ -31,7 +31,7 @@ INSERT INTO Product VALUES ('no_ads','no_ads',0,0);
 INSERT INTO app_config VALUES ('restartsToSkip','2');
 INSERT INTO app_config VALUES ('ads_free_time','30');
 INSERT INTO app_config VALUES ('TOS_url','https://terms.example/tos');
-INSERT INTO LevelStats VALUES (1000,1,0,0,0,0,0,0,0,0,0,1);
+INSERT INTO LevelStats VALUES (1000,1,0,0,0,0,0,0,0,0,0,0);
 INSERT INTO LocalizationLanguage VALUES ('Level','de','Stufe');
 INSERT INTO LocalizationLanguage VALUES ('SOUND ON','de','TON AN');
 INSERT INTO LocalizationLanguage VALUES ('SOUND OFF','de','TON AUS');
