@@ -45,27 +45,18 @@ namespace GoogleMobileAds.Api
         {
             if (!loaded) return;
             loaded = false;
+            Shown();
             OnAdClosed?.Invoke(this, EventArgs.Empty);
         }
+        protected virtual void Shown() { }
     }
 
-    public class RewardedAd
+    // a rewarded video: the same ad, which rewards the viewer once shown
+    public class RewardedAd : InterstitialAd
     {
-        public event EventHandler<EventArgs> OnAdLoaded, OnAdClosed;
         public event EventHandler<Reward> OnUserEarnedReward;
-        public readonly string adUnitId;
-        public AdRequest request;
-        bool loaded;
 
-        public RewardedAd(string adUnitId) { this.adUnitId = adUnitId; }
-        public void LoadAd(AdRequest request) { this.request = request; loaded = true; OnAdLoaded?.Invoke(this, EventArgs.Empty); }
-        public bool IsLoaded() { return loaded; }
-        public void Show()
-        {
-            if (!loaded) return;
-            loaded = false;
-            OnUserEarnedReward?.Invoke(this, new Reward());
-            OnAdClosed?.Invoke(this, EventArgs.Empty);
-        }
+        public RewardedAd(string adUnitId) : base(adUnitId) { }
+        protected override void Shown() { OnUserEarnedReward?.Invoke(this, new Reward()); }
     }
 }
