@@ -103,17 +103,33 @@ namespace UnityEngine.Purchasing
             public IStoreListener listener;
             public ProductCollection products { get; set; }
 
+            // The store answers on the next frame, as the real one answers once its dialog closes.
             public void InitiatePurchase(string productId)
             {
                 Product p = Array.Find(products.all, x => x.definition.id == productId);
-                if (paid && p != null)
-                    listener.ProcessPurchase(new PurchaseEventArgs { purchasedProduct = p });
-                else
-                    listener.OnPurchaseFailed(p, PurchaseFailureReason.PaymentDeclined);
+                new GameObject("Store").AddComponent<Answer>().answer = () =>
+                {
+                    if (paid && p != null)
+                        listener.ProcessPurchase(new PurchaseEventArgs { purchasedProduct = p });
+                    else
+                        listener.OnPurchaseFailed(p, PurchaseFailureReason.PaymentDeclined);
+                };
             }
 
             public T GetExtension<T>() where T : class => this as T;
             public void RestoreTransactions(Action<bool> callback) => callback(true);
+        }
+
+        class Answer : MonoBehaviour
+        {
+            internal Action answer;
+            void Update()
+            {
+                Action a = answer;
+                answer = null;
+                Destroy(gameObject);
+                a?.Invoke();
+            }
         }
     }
 }
