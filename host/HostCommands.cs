@@ -9,6 +9,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 public class HostCommands
@@ -107,8 +108,10 @@ public class HostCommands
         if (target == null) return "no active " + typeMethod[0];
         MethodInfo method = type.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
             .First(m => m.Name == typeMethod[1] && m.GetParameters().Length == (arg == null ? 0 : 1));
-        object[] args = arg == null ? new object[0]
-            : new[] { Convert.ChangeType(arg, method.GetParameters()[0].ParameterType, CultureInfo.InvariantCulture) };
+        // a number or a string, or else the target's field of that name (tap GameManager.UploadLevel levelData)
+        Type parameter = arg == null ? null : method.GetParameters()[0].ParameterType;
+        object[] args = arg == null ? new object[0] : new[] { parameter == typeof(string) || parameter.IsPrimitive
+            ? Convert.ChangeType(arg, parameter, CultureInfo.InvariantCulture) : type.GetField(arg).GetValue(target) };
         method.Invoke(target, args);
         Frames(1);
         return null;
@@ -118,18 +121,33 @@ public class HostCommands
     {
         int steps = Mathf.Max(1, Mathf.RoundToInt(seconds * fps));
         Touch touch = new Touch { fingerId = 0, position = from, deltaPosition = Vector2.zero, phase = TouchPhase.Began };
+        List<MonoBehaviour> handlers = DragHandlers(from);
+        PointerEventData data = new PointerEventData(EventSystem.current);
         for (int i = 0; i <= steps + 1; i++) {
             if (i > 0) {
                 Vector2 position = Vector2.Lerp(from, to, Mathf.Min(i, steps) / (float)steps);
-                touch.deltaPosition = position - touch.position;
-                touch.position = position;
+                touch.deltaPosition = data.delta = position - touch.position;
+                touch.position = data.position = position;
                 touch.phase = i > steps ? TouchPhase.Ended : TouchPhase.Moved;
+                if (i == 1) foreach (IBeginDragHandler h in handlers.OfType<IBeginDragHandler>()) h.OnBeginDrag(data);
+                if (i <= steps) foreach (IDragHandler h in handlers.OfType<IDragHandler>()) h.OnDrag(data);
+                else foreach (IEndDragHandler h in handlers.OfType<IEndDragHandler>()) h.OnEndDrag(data);
             }
             Input.SetMousePosition(touch.position);
             Input.SetTouches(new[] { touch });
             Frames(1);
         }
         Input.SetTouches(new Touch[0]);
+    }
+
+    // the event system's drag targets: drag handlers on active objects whose rect holds the pressed
+    // pixel (the canvas fills the screen around the world's origin)
+    static List<MonoBehaviour> DragHandlers(Vector2 pixel)
+    {
+        Vector2 p = pixel - new Vector2(UnityEngine.Screen.width, UnityEngine.Screen.height) / 2;
+        return UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(b => (b is IBeginDragHandler || b is IDragHandler || b is IEndDragHandler)
+            && b.transform is RectTransform rt && p.x >= rt.position.x + rt.rect.x && p.x <= rt.position.x + rt.rect.x + rt.rect.width
+            && p.y >= rt.position.y + rt.rect.y && p.y <= rt.position.y + rt.rect.y + rt.rect.height).ToList();
     }
 
     void Body(GameObject go, Vector2 position, Vector2 velocity)

@@ -55,8 +55,12 @@ public static class Program
         commands.Frames(1);
         string line;
         while (!quit && (line = Console.ReadLine()) != null && line.Trim() != "quit") {
-            string shown = commands.Run(line);
-            if (shown != null) Console.Write(shown);
+            try {
+                Console.Write(commands.Run(line));
+            } catch (Exception e) {
+                // a script's exception is logged and the game goes on, as in the engine
+                Debug.LogError((e.InnerException ?? e).ToString());
+            }
         }
         return 0;
     }

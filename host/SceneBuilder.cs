@@ -169,6 +169,10 @@ public static class SceneBuilder
         stageView.scrollRect = Add<ScrollRect>("Scroll", stageView.container.transform);
         StagePicker2 picker = Add<StagePicker2>("StagePicker", stageView.scrollRect.transform);
         stageView.scrollRect.content = picker.rTRN = Size(picker, Screen.width, 1600f);
+        // StagePicker2 places the content and its panels by their left edges, from the view's left edge
+        RectTransform scroll = Size(stageView.scrollRect, Screen.width, Screen.height);
+        scroll.anchoredPosition = new Vector2(-Screen.width / 2f, 0f);
+        scroll.pivot = picker.rTRN.pivot = new Vector2(0f, 0.5f);
         picker.leftButton = Btn("LeftButton", stageView.container.transform);
         picker.rightButton = Btn("RightButton", stageView.container.transform);
         picker.closeButton = Btn("CloseButton", stageView.container.transform);
@@ -219,6 +223,7 @@ public static class SceneBuilder
         ui.levelCompleteView = complete;
         Transform lc = complete.container.transform;
         complete.continueButton = Btn("ContinueButton", lc);
+        Label("Text", complete.continueButton.transform, "Continue");
         complete.stageObject = Obj("Stage", lc, true);
         complete.stageTitle = Label("StageTitle", complete.stageObject.transform);
         complete.stageText = Label("StageText", complete.stageObject.transform);
@@ -267,6 +272,7 @@ public static class SceneBuilder
         StageScript stage = Add<StageScript>("StagePanel", parent);
         stage.gameObject.SetActive(false);
         stage.rTRN = Size(stage, 900f, 1500f);
+        stage.rTRN.pivot = new Vector2(0f, 0.5f);
         Transform st = stage.transform;
         stage.stageTitle = Label("Title", st);
         stage.stageBody = Label("Body", st);
@@ -435,6 +441,8 @@ public static class SceneBuilder
         Size(canvas, Screen.width, Screen.height);
         LevelPicker picker = Add<LevelPicker>("LevelPicker", canvas.transform);
         picker.slider = Add<Slider>("Slider", picker.transform);
+        picker.slider.minValue = 1;
+        picker.slider.maxValue = 20;
         picker.label = Label("Label", picker.transform);
         picker.versionLabel = Label("VersionLabel", picker.transform);
         Btn("PlayButton", picker.transform);
