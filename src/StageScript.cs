@@ -87,6 +87,7 @@ public class StageScript : MonoBehaviour
                 {
                     Debug.Log("Unlock first level in next stage");
                     GameManager.instance.localDB.UnlockLevel(level.id);
+                    stats.unlocked = 1;
                 }
                 unlocked = true;
             }
