@@ -55,6 +55,7 @@ public sealed class TestGame : IDisposable
         IAPManager.OnPurchaseIAPSucceeded = null;
         IAPManager.OnPurchaseIAPFailed = null;
         RSPostServer.queue.Clear();
+        Input.SetKey(KeyCode.LeftAlt, false);
     }
 
     public string Run(params string[] lines)
