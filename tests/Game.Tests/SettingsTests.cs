@@ -13,15 +13,6 @@ public class SettingsTests
         "{\"error\":0,\"userinfo\":{\"user_id\":\"42\",\"admin_level\":" + adminLevel + ",\"levelstats\":[" +
         string.Join(",", solved.Select(id => "{\"level_id\":" + id + ",\"unlocked\":1,\"solved\":1}")) + "]}}";
 
-    static string Captured(Action run)
-    {
-        StringWriter log = new StringWriter();
-        TextWriter stdout = Console.Out;
-        Console.SetOut(log);
-        try { run(); } finally { Console.SetOut(stdout); }
-        return log.ToString();
-    }
-
     // a finger put down in the game: how far the hand is from it
     static float HandOffFinger(TestGame game)
     {
@@ -118,7 +109,7 @@ public class SettingsTests
             Button[] stars = { rating.star1, rating.star2, rating.star3, rating.star4, rating.star5 };
             Assert.Equal(new[] { true, true, true, true, false }, stars.Select(s => s.image.sprite == rating.image1));
 
-            string log = Captured(() => game.Run("tap LevelRatingRequest.DidTapStarButton 2", "wait 1", "tap LevelRatingRequest.DidTapFeedbackButton"));
+            string log = TestGame.Captured(() => game.Run("tap LevelRatingRequest.DidTapStarButton 2", "wait 1", "tap LevelRatingRequest.DidTapFeedbackButton"));
             Assert.Equal(new[] { true, true, false, false, false }, stars.Select(s => s.image.sprite == rating.image1));
             var post = game.Posts("set_level_rating").Single().Fields;
             Assert.Equal(("42", "1000", "2"), (post["user_id"], post["level_id"], post["rating"]));

@@ -11,15 +11,6 @@ using Xunit;
 
 public class ShopTests
 {
-    static string Captured(Action run)
-    {
-        StringWriter log = new StringWriter();
-        TextWriter stdout = Console.Out;
-        Console.SetOut(log);
-        try { run(); } finally { Console.SetOut(stdout); }
-        return log.ToString();
-    }
-
     static int Count(string text, string part) => text.Split(part).Length - 1;
 
     [Fact]
@@ -31,7 +22,7 @@ public class ShopTests
             Assert.Contains("ShopView/Container/Pack3/Amount: 12 Solutions", screen);
             Assert.Contains("ShopView/Container/NoAds/Amount: Remove Ads", screen);
 
-            string log = Captured(() => game.Run("tap Pack3 IAPButton.IAPButtonTapped", "tap ShopView.RestoreButtonTapped"));
+            string log = TestGame.Captured(() => game.Run("tap Pack3 IAPButton.IAPButtonTapped", "tap ShopView.RestoreButtonTapped"));
             Assert.Contains("Purchase failed:PaymentDeclined", log);
             Assert.Contains("Not supported on this platform", log);
             IAPButton pack3 = ShopView.instance.iapButton3;
@@ -117,13 +108,13 @@ public class ShopTests
         using (TestGame game = new TestGame()) {
             const string shown = "AdsManager: show interstitial";
             game.Run("wait 1", "tap GameManager.PlayButtonTapped", "wait 1");
-            Assert.Equal(0, Count(Captured(() => game.Run("tap GameManager.RestartButtonTapped")), shown));
+            Assert.Equal(0, Count(TestGame.Captured(() => game.Run("tap GameManager.RestartButtonTapped")), shown));
             game.Run("wait 30");
-            Assert.Equal(1, Count(Captured(() => game.Run("tap GameManager.RestartButtonTapped")), shown));
-            Assert.Equal(1, Count(Captured(() => game.Run("tap UIManager.NextLevelTapped")), shown));
+            Assert.Equal(1, Count(TestGame.Captured(() => game.Run("tap GameManager.RestartButtonTapped")), shown));
+            Assert.Equal(1, Count(TestGame.Captured(() => game.Run("tap UIManager.NextLevelTapped")), shown));
 
             TestGame.Game.playerData.DidPurchaseNoAds();
-            Assert.Equal(0, Count(Captured(() => game.Run("tap GameManager.RestartButtonTapped", "tap UIManager.NextLevelTapped")), shown));
+            Assert.Equal(0, Count(TestGame.Captured(() => game.Run("tap GameManager.RestartButtonTapped", "tap UIManager.NextLevelTapped")), shown));
         }
     }
 
@@ -144,7 +135,7 @@ public class ShopTests
 
                 PlayerPrefs.SetInt("GDPR", 0);
                 game.Start();
-                string log = Captured(() => game.Run("wait 1", "tap GDPRView.TOSButtonTapped"));
+                string log = TestGame.Captured(() => game.Run("wait 1", "tap GDPRView.TOSButtonTapped"));
                 Assert.Contains("OpenURL: https://terms.example/tos?language=de", log);
                 Assert.True(GDPRView.instance.declineButton.activeSelf);
                 game.Run("tap GDPRView.DeclineButtonTapped");

@@ -86,6 +86,16 @@ public sealed class TestGame : IDisposable
             .First(t => HostCommands.PathOf(t.transform).EndsWith(path)).text;
     }
 
+    // what the game prints while run runs: its log, the URLs it opens
+    public static string Captured(Action run)
+    {
+        StringWriter log = new StringWriter();
+        TextWriter stdout = Console.Out;
+        Console.SetOut(log);
+        try { run(); } finally { Console.SetOut(stdout); }
+        return log.ToString();
+    }
+
     public void Dispose()
     {
         EngineLoop.UnloadScene();
