@@ -74,10 +74,10 @@ public class HostCommands
                 Frames(1);
                 return null;
             case "slide":
-                GameObject.Find(a[0]).GetComponent<Slider>().value = F(a[1]);
+                Find(a[0]).GetComponent<Slider>().value = F(a[1]);
                 return null;
             case "body":
-                Body(GameObject.Find(a[0]), new Vector2(F(a[1]), F(a[2])), a.Length > 4 ? new Vector2(F(a[3]), F(a[4])) : Vector2.zero);
+                Body(Find(a[0]), new Vector2(F(a[1]), F(a[2])), a.Length > 4 ? new Vector2(F(a[3]), F(a[4])) : Vector2.zero);
                 return null;
             case "pause":
                 EngineLoop.Broadcast("OnApplicationFocus", false);
@@ -91,10 +91,21 @@ public class HostCommands
             case "screen":
                 return Screen();
             case "tree":
-                return Tree(a.Length > 0 ? GameObject.Find(a[0]).transform : null);
+                return Tree(a.Length > 0 ? Find(a[0]).transform : null);
             default:
                 return "unknown command: " + w[0];
         }
+    }
+
+    // an object by its path; NAME#N as the last step is the Nth (from 0) of the children so named, as the balls of a level
+    static GameObject Find(string path)
+    {
+        int hash = path.LastIndexOf('#'), slash = path.LastIndexOf('/');
+        if (hash <= slash) return GameObject.Find(path);
+        Transform parent = GameObject.Find(path.Substring(0, slash)).transform;
+        string name = path.Substring(slash + 1, hash - slash - 1);
+        return Enumerable.Range(0, parent.childCount).Select(parent.GetChild).Where(t => t.name == name)
+            .ElementAt(int.Parse(path.Substring(hash + 1))).gameObject;
     }
 
     string Tap(string[] a)
@@ -104,7 +115,7 @@ public class HostCommands
         string arg = a.Length > (hasPath ? 2 : 1) ? a[hasPath ? 2 : 1] : null;
         Type type = AppDomain.CurrentDomain.GetAssemblies().SelectMany(x => x.GetTypes())
             .First(t => t.Name == typeMethod[0] && typeof(Component).IsAssignableFrom(t));
-        Component target = hasPath ? GameObject.Find(a[0]).GetComponent(type) : UnityEngine.Object.FindObjectOfType(type) as Component;
+        Component target = hasPath ? Find(a[0]).GetComponent(type) : UnityEngine.Object.FindObjectOfType(type) as Component;
         if (target == null) return "no active " + typeMethod[0];
         MethodInfo method = type.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
             .First(m => m.Name == typeMethod[1] && m.GetParameters().Length == (arg == null ? 0 : 1));

@@ -9,7 +9,7 @@ public class PlayTests
     const string Play = "tap GameManager.PlayButtonTapped";
 
     // the physics engine lets the first ball come to rest in the basket at (x, y)
-    static string[] Rest(float x, float y) => new[] { FormattableString.Invariant($"body GameLevel/Balls/Ball {x} {y + 0.67f} 1 0"), "wait 3" };
+    static string[] Rest(float x, float y, int ball = 0) => new[] { FormattableString.Invariant($"body GameLevel/Balls/Ball#{ball} {x} {y + 0.67f} 1 0"), "wait 3" };
 
     static Poly[] Soil() => GameObject.Find("GameLevel/Soil").GetComponentsInChildren<Poly>();
 
@@ -75,12 +75,11 @@ public class PlayTests
             Assert.Contains(game.Posts("set_levelstats"), r => r.Fields["level_id"] == "1000" && r.Fields["solved"] == "1");
             Assert.Null(TestGame.DB.GetLevelStats(1003));
 
-            // level 1001: the green ball in the yellow basket, then the yellow ball (now first by name) too
+            // level 1001: the green ball in the yellow basket, then the yellow ball too
             game.Run("tap UIManager.NextLevelTapped", "wait 1");
             game.Run(Rest(30f, 12f));
-            GameObject.Find("GameLevel/Balls/Ball").name = "Green";
-            game.Run(Rest(30f, 12f));
-            Assert.True(GameObject.Find("GameLevel/Balls/Ball").GetComponent<BallScript>().inBasket);
+            game.Run(Rest(30f, 12f, 1));
+            Assert.All(UnityEngine.Object.FindObjectsOfType<BallScript>(), ball => Assert.True(ball.inBasket));
             Assert.StartsWith("views: GameView\n", game.Run("wait 1", "screen").Replace("\r", ""));
             Assert.Equal(0, TestGame.DB.GetLevelStats(1001).solved);
         }
