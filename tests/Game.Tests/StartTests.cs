@@ -20,6 +20,10 @@ public class StartTests
                 Assert.Contains("AlertView/Container/Title: Welcome back", screen);
                 Assert.Equal(4, GameObject.Find("GameLevel/Obstacles").GetComponentsInChildren<HeavyButtonScript>().Length);
                 Assert.True(GameObject.Find("GameLevel/Soil").transform.childCount > 100);
+                // the play button and the logo pinned to their pieces of the menu level, in its stage's theme
+                Assert.Equal((Vector2)Camera.main.WorldToScreenPoint(new Vector3(20f, 34f, 0f)), ((RectTransform)MainView.instance.buttons[0].transform).anchoredPosition);
+                Assert.Equal((Vector2)Camera.main.WorldToScreenPoint(new Vector3(14f, 50f, 0f)), ((RectTransform)MainView.instance.logo_dig.transform).anchoredPosition);
+                Assert.Equal(TestGame.Game.themePack.themeList[0].backgroundColor1, Camera.main.backgroundColor);
 
                 foreach (string name in new[] { "sync_app_config", "sync_stages", "sync_levels", "set_levelstats", "sync_solutions", "sync_products", "signin", "sync_localization" }) {
                     Assert.NotEmpty(game.Posts(name));
