@@ -9,10 +9,6 @@ using Xunit;
 
 public class SettingsTests
 {
-    static string Signin(int adminLevel, params int[] solved) =>
-        "{\"error\":0,\"userinfo\":{\"user_id\":\"42\",\"admin_level\":" + adminLevel + ",\"levelstats\":[" +
-        string.Join(",", solved.Select(id => "{\"level_id\":" + id + ",\"unlocked\":1,\"solved\":1}")) + "]}}";
-
     // a finger put down in the game: how far the hand is from it
     static float HandOffFinger(TestGame game)
     {
@@ -26,7 +22,7 @@ public class SettingsTests
     [Fact]
     public void SettingsTogglesAreKeptShownAndSwitchMixerAndMusic()
     {
-        using (TestGame game = new TestGame(("signin", Signin(2)))) {
+        using (TestGame game = new TestGame(TestGame.SignIn(2))) {
             string screen = game.Run("wait 1", "tap ViewScript.SettingsButtonTapped", "screen");
             Assert.Contains("SettingsView/Container/SoundLabel: SOUND ON", screen);
             Assert.Contains("SettingsView/Container/VersionLabel: 1.0 (1)", screen);
@@ -59,7 +55,7 @@ public class SettingsTests
     [Fact]
     public void AdminButtonIsHiddenFromOthers()
     {
-        using (TestGame game = new TestGame(("signin", Signin(1)))) {
+        using (TestGame game = new TestGame(TestGame.SignIn(1))) {
             game.Run("wait 1", "tap ViewScript.SettingsButtonTapped");
             Assert.False(SettingsView.instance.adminButton.activeSelf);
             game.Run("tap ViewScript.HomeButtonTapped", "tap GameManager.PlayButtonTapped", "wait 1");
@@ -102,7 +98,7 @@ public class SettingsTests
     [Fact]
     public void BetaTestersRateLevelsOnceFiveAreSolved()
     {
-        using (TestGame game = SolveFirstLevel(("signin", Signin(1, 1001, 1002, 1003, 1004)), ("get_level_rating", "{\"error\":0,\"rating\":4}"))) {
+        using (TestGame game = SolveFirstLevel(TestGame.SignIn(1, (1001, 1, 1), (1002, 1, 1), (1003, 1, 1), (1004, 1, 1)), ("get_level_rating", "{\"error\":0,\"rating\":4}"))) {
             LevelRatingRequest rating = LevelCompleteView.instance.levelRatingRequest;
             Assert.True(rating.gameObject.activeInHierarchy);
             Assert.Equal("1000", game.Posts("get_level_rating").Single().Fields["level_id"]);
@@ -115,7 +111,7 @@ public class SettingsTests
             Assert.Equal(("42", "1000", "2"), (post["user_id"], post["level_id"], post["rating"]));
             Assert.Contains("OpenURL: http://feedback.example/admin/feedback/?user_id=42&level_id=1000", log);
         }
-        using (TestGame game = SolveFirstLevel(("signin", Signin(1, 1001, 1002, 1003)))) {
+        using (TestGame game = SolveFirstLevel(TestGame.SignIn(1, (1001, 1, 1), (1002, 1, 1), (1003, 1, 1)))) {
             Assert.False(LevelCompleteView.instance.levelRatingRequest.gameObject.activeSelf);
             Assert.Empty(game.Posts("get_level_rating"));
         }
@@ -169,7 +165,7 @@ public class SettingsTests
     [Fact]
     public void UploadLevelPostsShotLevelAndSolutionWithoutChecksum()
     {
-        using (TestGame game = new TestGame(("signin", Signin(2)), ("upload_level", "{\"error\":0,\"level_id\":2001}"))) {
+        using (TestGame game = new TestGame(TestGame.SignIn(2), ("upload_level", "{\"error\":0,\"level_id\":2001}"))) {
             game.Run("wait 1", "tap GameManager.PlayButtonTapped", "wait 1");
             GameManager gm = TestGame.Game;
             string solution = JsonUtility.ToJson(gm.levelData.solution);

@@ -94,8 +94,7 @@ public class ShopTests
     [Fact]
     public void NoSkipButtonWhenTheNextLevelIsSolved()
     {
-        string signin = "{\"error\":0,\"userinfo\":{\"user_id\":\"42\",\"levelstats\":[{\"level_id\":1001,\"unlocked\":1,\"solved\":1}]}}";
-        using (TestGame game = new TestGame(("signin", signin))) {
+        using (TestGame game = new TestGame(TestGame.SignIn(0, (1001, 1, 1)))) {
             game.Run("wait 1", "tap GameManager.PlayButtonTapped", "wait 1");
             game.Run("tap GameManager.RestartButtonTapped", "tap GameManager.RestartButtonTapped", "wait 1");
             Assert.False(GameView.instance.skipButton.isShowing);

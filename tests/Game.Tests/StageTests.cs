@@ -12,17 +12,10 @@ public class StageTests
     static bool Shown(int index) => Stage(index).cells[0].transform.localScale.x == 1f;
     static string Tap(int level) => $"tap \"{P}/stage{(level - 1000) / 3}/LevelGrid/level {level}\" LevelCellScript.LevelCellButtonTapped";
 
-    // signin's answer: the player's level stats (id, unlocked, solved) and admin level (1: beta tester)
-    static (string, string) SignIn(int admin, params (int id, int unlocked, int solved)[] stats)
-    {
-        string rows = string.Join(",", System.Array.ConvertAll(stats, s => $"{{\"level_id\":{s.id},\"unlocked\":{s.unlocked},\"solved\":{s.solved}}}"));
-        return ("signin", $"{{\"error\":0,\"userinfo\":{{\"user_id\":\"42\",\"admin_level\":{admin},\"levelstats\":[{rows}]}}}}");
-    }
-
     [Fact]
     public void BrowseShowsEachStageWithItsCellsAndMovesBetweenThem()
     {
-        using (TestGame game = new TestGame(SignIn(1)))
+        using (TestGame game = new TestGame(TestGame.SignIn(1)))
         {
             string screen = game.Run("wait 1", Browse, "wait 1", "screen");
             Assert.StartsWith("views: MainView StageView", screen);
@@ -52,7 +45,7 @@ public class StageTests
     [Fact]
     public void TappingAnUnlockedCellPlaysItsLevelALockedOneDoesNot()
     {
-        using (TestGame game = new TestGame(SignIn(0, (1000, 1, 1))))
+        using (TestGame game = new TestGame(TestGame.SignIn(0, (1000, 1, 1))))
         {
             string screen = game.Run("wait 1", Browse, Tap(1002), "screen");
             Assert.DoesNotContain("/stage2/", screen);
@@ -104,7 +97,7 @@ public class StageTests
     [Fact]
     public void FinishingAStagesLastLevelScrollsToTheNextStageAndUnlocksIt()
     {
-        using (TestGame game = new TestGame(SignIn(0, (1000, 1, 1), (1001, 1, 1), (1002, 1, 0))))
+        using (TestGame game = new TestGame(TestGame.SignIn(0, (1000, 1, 1), (1001, 1, 1), (1002, 1, 0))))
         {
             game.Run("wait 1", Browse, Tap(1002), "wait 1", "body \"GameLevel/Balls/Ball\" 20 12.67 1 0");
             for (int i = 0; i < 100 && !GameObject.Find("Game Manager/UI Manager/StageView").GetComponent<StageView>().container.activeSelf; i++)
@@ -125,7 +118,7 @@ public class StageTests
     [Fact]
     public void AStagesFirstLevelOpensAtItsScoreAndALevelAfterASolvedOne()
     {
-        using (TestGame game = new TestGame(SignIn(0, (1000, 1, 1), (1001, 1, 1))))
+        using (TestGame game = new TestGame(TestGame.SignIn(0, (1000, 1, 1), (1001, 1, 1))))
         {
             game.Run("wait 1", Browse);
             Assert.Null(TestGame.DB.GetLevelStats(1003));
@@ -136,7 +129,7 @@ public class StageTests
             Assert.Equal(cell.solvedColor, Stage(0).cells[0].buttonImage.color);
             Assert.Equal(cell.lockedColor, Stage(1).cells[0].buttonImage.color);
 
-            File.WriteAllText(Path.Combine(game.data, "server", "signin.json"), SignIn(0, (1002, 1, 1)).Item2);
+            File.WriteAllText(Path.Combine(game.data, "server", "signin.json"), TestGame.SignIn(0, (1002, 1, 1)).Item2);
             game.Start();
             game.Run("wait 1", Browse);
             Assert.True(Stage(1).cells[0].unlocked && !Stage(1).lockImage.gameObject.activeSelf);

@@ -70,6 +70,13 @@ public sealed class TestGame : IDisposable
     public static GameManager Game => GameManager.instance;
     public static LocalDB DB => GameManager.instance.localDB;
 
+    // the server's sign-in answer: player 42 with that admin level (1: beta tester, 2: admin) and level stats (id, unlocked, solved)
+    public static (string, string) SignIn(int admin, params (int id, int unlocked, int solved)[] stats)
+    {
+        string rows = string.Join(",", stats.Select(s => $"{{\"level_id\":{s.id},\"unlocked\":{s.unlocked},\"solved\":{s.solved}}}"));
+        return ("signin", $"{{\"error\":0,\"userinfo\":{{\"user_id\":\"42\",\"admin_level\":{admin},\"levelstats\":[{rows}]}}}}");
+    }
+
     public List<ServerRequest> Posts(string name) => server.Requests.Where(r => r.Name == name).ToList();
 
     // world position to screen pixel, as the main camera sees it
