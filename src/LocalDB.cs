@@ -874,6 +874,7 @@ public class LocalDB
          }
          string q = "UPDATE LevelStats SET unlocked=0, solved=0, time_spent=0, restarts=0 WHERE level_id=" + lstats.level_id;
          ExecuteNonQuery(q);
+         lstats.unlocked = lstats.solved = lstats.time_spent = lstats.restarts = 0;
 
          UploadLevelStats(lstats);
     }

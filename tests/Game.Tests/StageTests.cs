@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -61,18 +62,19 @@ public class StageTests
     [Fact]
     public void WithLeftAltATapTogglesTheLevelsLock()
     {
-        using (TestGame game = new TestGame())
+        using (TestGame game = new TestGame(TestGame.SignIn(0, (1000, 1, 1), (1003, 1, 1))))
         {
-            Assert.Contains(P + "/stage1/LevelGrid/level 1003/Label: 1.", game.Run("wait 1", Browse, "key LeftAlt down", Tap(1003), "screen"));
-            Assert.Equal(1, TestGame.DB.GetLevelStats(1003).unlocked);
-            Assert.True(Stage(1).cells[0].unlocked);
-            Assert.Contains(game.Posts("set_levelstats"), r => r.Fields["level_id"] == "1003" && r.Fields["unlocked"] == "1");
-
-            string screen = game.Run(Tap(1003), "key LeftAlt up", "screen");
-            Assert.StartsWith("views: MainView StageView", screen);
+            string screen = game.Run("wait 1", Browse, "key LeftAlt down", Tap(1003), "screen");
             Assert.DoesNotContain("level 1003/Label", screen);
             Assert.Equal(0, TestGame.DB.GetLevelStats(1003).unlocked);
             Assert.False(Stage(1).cells[0].unlocked);
+            ServerRequest locked = game.Posts("set_levelstats").Last(r => r.Fields["level_id"] == "1003");
+            Assert.Equal(("0", "0"), (locked.Fields["unlocked"], locked.Fields["solved"]));
+
+            Assert.Contains(P + "/stage1/LevelGrid/level 1003/Label: 1.", game.Run(Tap(1003), "key LeftAlt up", "screen"));
+            Assert.Equal(1, TestGame.DB.GetLevelStats(1003).unlocked);
+            Assert.True(Stage(1).cells[0].unlocked);
+            Assert.Equal("1", game.Posts("set_levelstats").Last(r => r.Fields["level_id"] == "1003").Fields["unlocked"]);
         }
     }
 
@@ -112,6 +114,16 @@ public class StageTests
             Assert.True(Stage(1).party.transform.childCount > 0);
             Assert.True(Stage(1).nextLevelButton.activeSelf);
             Assert.Equal(1, TestGame.DB.GetLevelStats(1003).unlocked);
+            string screen = game.Run("screen");
+            Assert.StartsWith("views: StageView GameView LevelCompleteView\n", screen.Replace("\r", ""));
+            Assert.DoesNotContain("ContinueButton", screen);
+            Assert.Contains("stage1/LevelGrid/level 1003/Label: 1.", screen);
+
+            screen = game.Run("tap UIManager.NextLevelTapped", "wait 1", "screen");
+            Assert.StartsWith("views: GameView\n", screen.Replace("\r", ""));
+            Assert.Contains("LevelPlate/Label: Level 2 - 1", screen);
+            Assert.Equal(1003, PlayerPrefs.GetInt("level_id"));
+            Assert.NotNull(GameObject.Find("GameLevel/Obstacles/Trapdoor"));
         }
     }
 
