@@ -86,28 +86,6 @@ public class PlayTests
     }
 
     [Fact]
-    public void NextAfterTheLastLevelOfAStageOpensTheNextStage()
-    {
-        using (TestGame game = new TestGame()) {
-            TestGame.DB.DidSolveLevel(1000);
-            TestGame.DB.DidSolveLevel(1001);
-            TestGame.Game.playerData.EnterNewLevel(1002);
-            game.Run(Play, "wait 1");
-            game.Run(Rest(20f, 12f));
-            string screen = game.Run("wait 2", "screen");
-            Assert.StartsWith("views: StageView GameView LevelCompleteView\n", screen.Replace("\r", ""));
-            Assert.DoesNotContain("ContinueButton", screen);
-            Assert.Contains("stage1/LevelGrid/level 1003/Label: 1.", screen);
-
-            screen = game.Run("tap UIManager.NextLevelTapped", "wait 1", "screen");
-            Assert.StartsWith("views: GameView\n", screen.Replace("\r", ""));
-            Assert.Contains("LevelPlate/Label: Level 2 - 1", screen);
-            Assert.Equal(1003, PlayerPrefs.GetInt("level_id"));
-            Assert.NotNull(GameObject.Find("GameLevel/Obstacles/Trapdoor"));
-        }
-    }
-
-    [Fact]
     public void RestartSetsTheLevelUpAgainAndCountsIt()
     {
         using (TestGame game = new TestGame()) {

@@ -50,11 +50,6 @@ public class SettingsTests
             game.Run("tap SettingsView.AdminButtonTapped", "tap ViewScript.HomeButtonTapped", "tap GameManager.PlayButtonTapped", "wait 1");
             Assert.True(HandOffFinger(game) < 0.01f);
         }
-    }
-
-    [Fact]
-    public void AdminButtonIsHiddenFromOthers()
-    {
         using (TestGame game = new TestGame(TestGame.SignIn(1))) {
             game.Run("wait 1", "tap ViewScript.SettingsButtonTapped");
             Assert.False(SettingsView.instance.adminButton.activeSelf);
@@ -131,15 +126,14 @@ public class SettingsTests
             Assert.Equal("Level 7", TestGame.Label("LevelPicker/Label"));
             game.Run("tap LevelPicker.SetLevel");
             Assert.Equal(7, PlayerPrefs.GetInt("level"));
-            game.Run("tap LevelPicker.PlayButtonTapped", "wait 1");
-            Assert.NotNull(TestGame.Game);
+            Assert.StartsWith("views: MainView", game.Run("tap LevelPicker.PlayButtonTapped", "wait 1", "screen"));
             Assert.Equal(0, PlayerPrefs.GetInt("videoRecording"));
 
             game.Start("LevelPicker");
-            game.Run("slide Canvas/LevelPicker/Slider 1", "tap LevelPicker.SetLevel", "tap LevelPicker.VideoButtonTapped", "wait 1");
+            string screen = game.Run("slide Canvas/LevelPicker/Slider 1", "tap LevelPicker.SetLevel", "tap LevelPicker.VideoButtonTapped", "wait 1", "screen");
+            Assert.StartsWith("views: MainView", screen);
             Assert.Equal(0, PlayerPrefs.GetInt("stageIndex", -1));
             Assert.Equal(1, PlayerPrefs.GetInt("videoRecording"));
-            Assert.StartsWith("views: MainView", game.Run("screen"));
         }
     }
 

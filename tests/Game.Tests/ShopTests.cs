@@ -55,7 +55,7 @@ public class ShopTests
                 game.Posts("purchase_product").Select(p => p.Fields["pack_name"] + ":" + p.Fields["solutions"]));
 
             Assert.StartsWith("views: GameView\n", game.Run("tap ShopView.CloseButtonTapped", "screen"));
-            // the store's product list shows the purchase again on the next start
+            // no_ads is kept in PlayerPrefs (PlayerData), so the next start shows it again
             game.Start();
             game.Run("wait 1", "tap MainView.ShopButtonTapped");
             Assert.Equal("Ads have been removed.", TestGame.Label("NoAds/Amount"));
