@@ -2,8 +2,6 @@ using UnityEngine;
 
 public class ObstacleScript : MonoBehaviour {
 	[HideInInspector]
-	public Obstacle obstacle;
-	[HideInInspector]
 	public int index;
 	[HideInInspector]
 	public bool paused = false;
@@ -13,7 +11,6 @@ public class ObstacleScript : MonoBehaviour {
 
 	public virtual void Setup(Obstacle obstacle, int index)
 	{
-		this.obstacle = obstacle;
 		this.index = index;
 		lastPos = transform.position;
 	}

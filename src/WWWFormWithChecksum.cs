@@ -18,7 +18,7 @@ public class WWWFormWithChecksum {
 		AddField(fieldName, value.ToString());
 	}
 
-	public string GetChecksum()
+	private string GetChecksum()
 	{
 		StringBuilder sb = new StringBuilder();
 		foreach (KeyValuePair<string, string> field in fields) {

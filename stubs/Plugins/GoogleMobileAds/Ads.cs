@@ -19,26 +19,24 @@ namespace GoogleMobileAds.Api
         }
     }
 
-    public class AdFailedToLoadEventArgs : EventArgs { public string Message; }
+    public class AdFailedToLoadEventArgs : EventArgs { }
 
     public class CustomNativeEventArgs : EventArgs { }
 
-    public class Reward : EventArgs { public string Type = "reward"; public double Amount = 1; }
+    public class Reward : EventArgs { }
 
     public static class MobileAds
     {
-        public static string appId;
-        public static void Initialize(string appId) { MobileAds.appId = appId; }
+        public static void Initialize(string appId) { }
     }
 
     public class InterstitialAd
     {
         public event EventHandler<EventArgs> OnAdLoaded, OnAdClosed;
-        public readonly string adUnitId;
         public AdRequest request;
         bool loaded;
 
-        public InterstitialAd(string adUnitId) { this.adUnitId = adUnitId; }
+        public InterstitialAd(string adUnitId) { }
         public void LoadAd(AdRequest request) { this.request = request; loaded = true; OnAdLoaded?.Invoke(this, EventArgs.Empty); }
         public bool IsLoaded() { return loaded; }
         public void Show()

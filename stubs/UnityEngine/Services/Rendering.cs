@@ -1,7 +1,7 @@
 // Stands in for the engine's drawing types: they hold their values and draw nothing
 // (shaders, materials, renderers, meshes, textures, sprites, fonts, lights, particles, canvases).
 using System.Collections.Generic;
-using System.IO;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -140,28 +140,8 @@ namespace UnityEngine
 
         public void Apply() { }
 
-        // Not a JPEG: the pixels as an uncompressed 24-bit BMP image.
-        public byte[] EncodeToJPG(int quality)
-        {
-            int row = (width * 3 + 3) & ~3;
-            var bmp = new MemoryStream();
-            var w = new BinaryWriter(bmp);
-            w.Write((byte)'B'); w.Write((byte)'M');
-            w.Write(54 + row * height); w.Write(0); w.Write(54);
-            w.Write(40); w.Write(width); w.Write(height); w.Write((short)1); w.Write((short)24);
-            w.Write(0); w.Write(row * height); w.Write(2835); w.Write(2835); w.Write(0); w.Write(0);
-            for (int y = 0; y < height; y++)
-            {
-                for (int x = 0; x < width; x++)
-                {
-                    Color c = pixels[y * width + x];
-                    w.Write(Byte(c.b)); w.Write(Byte(c.g)); w.Write(Byte(c.r));
-                }
-                for (int pad = width * 3; pad < row; pad++) w.Write((byte)0);
-            }
-            w.Flush();
-            return bmp.ToArray();
-        }
+        // Not a JPEG: the pixels' red, green and blue bytes, row by row (nothing reads the image).
+        public byte[] EncodeToJPG(int quality) => pixels.SelectMany(c => new[] { Byte(c.r), Byte(c.g), Byte(c.b) }).ToArray();
 
         static byte Byte(float v) => (byte)Mathf.Clamp(v * 255f + 0.5f, 0f, 255f);
     }
