@@ -166,6 +166,7 @@ public class HostCommands
         Rigidbody2D body = go.GetComponentInChildren<Rigidbody2D>();
         body.transform.position = new Vector3(position.x, position.y, body.transform.position.z);
         body.velocity = velocity;
+        Physics2D.ReportHits(body);
         EngineLoop.FixedStep();
     }
 

@@ -367,7 +367,7 @@ public static class SceneBuilder
         ball.shine = Mesh(ball.shineObject.gameObject);
         ball.rollSource = Audio("Roll", ballObject.transform);
         ball.audioSource = Audio("Hit", ballObject.transform);
-        ball.sandClips = ball.woodClips = ball.wallClips = ball.ballClips = new AudioClip[0];
+        ball.sandClips = ball.woodClips = ball.wallClips = ball.ballClips = new[] { new AudioClip() };
         list.Add(ballObject);
 
         GameObject basketObject = Prefab("Basket", holder, layers["basket"]);

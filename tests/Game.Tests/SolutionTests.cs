@@ -15,6 +15,10 @@ public class SolutionTests
     // level 1000's solution (shipped and as recorded below) is a drag from (12,47) to (28,12)
     static string DragAlong(string seconds) => "drag " + TestGame.Pixel(12, 47) + " " + TestGame.Pixel(28, 12) + " " + seconds;
 
+    // the physics engine's part: level 1002's bomb arrives at its place falling at that speed
+    static string BombHit(int speed) => "body GameLevel/Obstacles/Bomb 20 32 0 " + speed;
+    static int Explosions(TestGame game, params string[] lines) => TestGame.Captured(() => game.Run(lines)).Split("trigger bomb explosion").Length - 1;
+
     static void OpenLevel(int level)
     {
         TestGame.DB.UnlockLevel(level);
@@ -106,7 +110,7 @@ public class SolutionTests
             OpenLevel(1002);
             game.Run("wait 0.5", "tap GameManager.BeginRecordSolution");
             float soil = Soil();
-            game.Run("tap BombScript.ExplodeNow");
+            game.Run(BombHit(-20));
             Assert.True(Soil() < soil - 50f);
             Assert.Equal(new Vector2(0f, GameGlobals.bombForce / 20f), GameObject.Find(Ball).GetComponent<Rigidbody2D>().velocity);
             Assert.True(Shown("Game Manager/UI Manager/GameView/Explosion(Clone)"));
@@ -122,6 +126,23 @@ public class SolutionTests
             game.Run("tap GameManager.HintButtonTapped", "wait 0.5");
             Assert.True(Soil() < soil - 50f);
             Assert.True(Shown("Game Manager/UI Manager/GameView/Explosion(Clone)"));
+        }
+    }
+
+    [Fact]
+    public void ABombHitBelow5IsNothingBelow15GoesOffOnceItStopsAbove15AtOnceAndOnce()
+    {
+        using (TestGame game = new TestGame()) {
+            OpenLevel(1002);
+            game.Run("wait 0.5");
+            Assert.Equal(0, Explosions(game, BombHit(-3), "wait 3"));
+            Assert.Equal(0, Explosions(game, BombHit(-10), "wait 3"));
+            Assert.Equal(1, Explosions(game, BombHit(0), "wait 1", BombHit(-20)));
+
+            game.Run("tap GameManager.RestartButtonTapped", "wait 1");
+            Assert.Equal(1, Explosions(game, BombHit(-20)));
+            // gone off, it is no longer simulated: the ball falling on it and it on the ball set nothing off
+            Assert.Equal(0, Explosions(game, "body " + Ball + " 20 32 0 20", BombHit(-20), BombHit(0), "wait 1"));
         }
     }
 

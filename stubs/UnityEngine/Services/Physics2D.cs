@@ -1,5 +1,6 @@
 // Stands in for the engine's 2D physics: layers, bodies, joints and colliders that hold their values,
-// and casts that find colliders by their bounds. Nothing moves by itself; collisions are never raised.
+// and casts that find colliders by their bounds. Nothing moves by itself; the host reports the hits of a
+// body that it puts somewhere (enter reports only, no stay or exit).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -66,6 +67,43 @@ namespace UnityEngine
                 hits.Add(new RaycastHit2D { collider = c, point = point });
             }
             return hits.ToArray();
+        }
+
+        // The host's part, as the physics engine's: the body, put where it is now, hits each collider that
+        // one of its own colliders overlaps (bounds that meet, as the casts judge); both objects' scripts hear
+        // OnCollisionEnter2D with the other collider. A body that is not simulated, or not active, hits
+        // nothing and is hit by nothing.
+        public static void ReportHits(Rigidbody2D body)
+        {
+            var own = body.gameObject.GetComponentsInChildren<Collider2D>();
+            foreach (var mine in own)
+                foreach (var other in Object.FindObjectsOfType<Collider2D>())
+                {
+                    // a hit can stop either body (an exploded bomb is no longer simulated)
+                    Rigidbody2D otherBody = BodyOf(other);
+                    if (!body.simulated || !body.gameObject.activeInHierarchy || !other.gameObject.activeInHierarchy
+                        || !mine.enabled || !other.enabled || System.Array.IndexOf(own, other) >= 0
+                        || (otherBody != null && !otherBody.simulated) || !mine.WorldBox(out Vector2 amin, out Vector2 amax)
+                        || !other.WorldBox(out Vector2 bmin, out Vector2 bmax)
+                        || amin.x > bmax.x || amax.x < bmin.x || amin.y > bmax.y || amax.y < bmin.y) continue;
+                    var point = new Vector2(Mathf.Max(amin.x, bmin.x) + Mathf.Min(amax.x, bmax.x), Mathf.Max(amin.y, bmin.y) + Mathf.Min(amax.y, bmax.y)) * 0.5f;
+                    Vector2 relative = body.velocity - (otherBody != null ? otherBody.velocity : Vector2.zero);
+                    Hit(mine.gameObject, new Collision2D(other, point, relative));
+                    Hit(other.gameObject, new Collision2D(mine, point, -relative));
+                }
+        }
+
+        static Rigidbody2D BodyOf(Collider2D collider)
+        {
+            for (var t = collider.transform; t != null; t = t.parent)
+                if (t.GetComponent<Rigidbody2D>() != null) return t.GetComponent<Rigidbody2D>();
+            return null;
+        }
+
+        static void Hit(GameObject target, Collision2D collision)
+        {
+            foreach (var c in target.components.ToArray())
+                if (c is MonoBehaviour mb && !mb.destroyed) Messages.Invoke(mb, "OnCollisionEnter2D", collision);
         }
     }
 
@@ -163,15 +201,22 @@ namespace UnityEngine
 
     public struct ContactPoint2D
     {
-        public Vector2 point { get; }
-        public Vector2 relativeVelocity { get; }
+        public Vector2 point { get; internal set; }
+        public Vector2 relativeVelocity { get; internal set; }
     }
 
     public class Collision2D
     {
+        internal Collision2D(Collider2D collider, Vector2 point, Vector2 relativeVelocity)
+        {
+            this.collider = collider;
+            this.relativeVelocity = relativeVelocity;
+            contacts = new[] { new ContactPoint2D { point = point, relativeVelocity = relativeVelocity } };
+        }
+
         public Collider2D collider { get; }
         public GameObject gameObject => collider?.gameObject;
-        public ContactPoint2D[] contacts { get; } = new ContactPoint2D[0];
+        public ContactPoint2D[] contacts { get; }
         public Vector2 relativeVelocity { get; }
     }
 }
