@@ -53,6 +53,32 @@ public class SolutionTests
     }
 
     [Fact]
+    public void EveryShippedLevelIsSolvedByFollowingItsHint()
+    {
+        using (TestGame game = new TestGame(GameServer.DefaultDataDir())) {
+            for (int level = 1000; level <= 1007; level++) {
+                game.Run("wait 1");
+                TestGame.DB.UnlockLevel(level);
+                TestGame.Game.playerData.EnterNewLevel(level);
+                TestGame.Game.playerData.SetSolutions(1);
+                string log = TestGame.Captured(() => {
+                    game.Run("tap GameManager.PlayButtonTapped", "wait 1", "tap GameManager.HintButtonTapped");
+                    foreach (SolutionSection section in Stored(level).sectionList) {
+                        game.Run(System.FormattableString.Invariant($"wait {section.playbackFrames.Count * 0.02f + 0.1f}"));
+                        if (section.dragList.Count > 0) {
+                            Vector2 from = section.dragList[0].ToVector2(), to = section.dragList.Last().ToVector2();
+                            game.Run("drag " + TestGame.Pixel(from.x, from.y) + " " + TestGame.Pixel(to.x, to.y));
+                        }
+                    }
+                });
+                Assert.Contains("level completed", log);
+                Assert.Contains("LevelCompleteView", game.Run("wait 1", "screen"));
+                game.Start();
+            }
+        }
+    }
+
+    [Fact]
     public void EmptyHandedHintOpensTheShopAndAnUnlockedSolutionPlaysFreeOnlyWhenFollowed()
     {
         using (TestGame game = new TestGame()) {

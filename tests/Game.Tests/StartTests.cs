@@ -29,7 +29,7 @@ public class StartTests
             Assert.Equal("Fresh Tunnels", db.GetStageForID(3).title);
             Assert.Equal("https://news.example/", db.GetAppConfigString("news_url"));
             Assert.Equal(6, db.GetProduct("pack2").solutions);
-            Assert.NotNull(db.GetLevelSolution(1001));
+            Assert.NotNull(db.GetLevelSolution(1007));
             Assert.Equal("Glückwunsch", db.GetLocalizationForKey("Congrats", "de").val);
             Assert.Equal("42", PlayerPrefs.GetString("user_id"));
             Assert.True(db.isAdmin && db.isBetaTester);
