@@ -99,13 +99,21 @@ namespace UnityEngine
             return null;
         }
 
+        // Calls the message on each live script of this object; true when one has it.
+        internal bool Send(string methodName, object parameter)
+        {
+            bool received = false;
+            foreach (var c in components.ToArray())
+                if (c is MonoBehaviour mb && !mb.destroyed && Messages.Invoke(mb, methodName, parameter))
+                    received = true;
+            return received;
+        }
+
         public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
             bool received = false;
             foreach (var go in Scene.Tree(this, true))
-                foreach (var c in go.components.ToArray())
-                    if (c is MonoBehaviour mb && !mb.destroyed && Messages.Invoke(mb, methodName, parameter))
-                        received = true;
+                received |= go.Send(methodName, parameter);
             if (!received && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
         }

@@ -61,8 +61,7 @@ namespace UnityEngine
             {
                 float z = c.transform.position.z;
                 if (!c.enabled || (layerMask & (1 << c.gameObject.layer)) == 0 || z < minDepth || z > maxDepth
-                    || !c.WorldBox(out Vector2 cmin, out Vector2 cmax)
-                    || cmin.x > max.x || cmax.x < min.x || cmin.y > max.y || cmax.y < min.y) continue;
+                    || !c.WorldBox(out Vector2 cmin, out Vector2 cmax) || !Meet(cmin, cmax, min, max)) continue;
                 var point = new Vector2(Mathf.Clamp(origin.x, cmin.x, cmax.x), Mathf.Clamp(origin.y, cmin.y, cmax.y));
                 hits.Add(new RaycastHit2D { collider = c, point = point });
             }
@@ -84,26 +83,26 @@ namespace UnityEngine
                     if (!body.simulated || !body.gameObject.activeInHierarchy || !other.gameObject.activeInHierarchy
                         || !mine.enabled || !other.enabled || System.Array.IndexOf(own, other) >= 0
                         || (otherBody != null && !otherBody.simulated) || !mine.WorldBox(out Vector2 amin, out Vector2 amax)
-                        || !other.WorldBox(out Vector2 bmin, out Vector2 bmax)
-                        || amin.x > bmax.x || amax.x < bmin.x || amin.y > bmax.y || amax.y < bmin.y) continue;
+                        || !other.WorldBox(out Vector2 bmin, out Vector2 bmax) || !Meet(amin, amax, bmin, bmax)) continue;
                     var point = new Vector2(Mathf.Max(amin.x, bmin.x) + Mathf.Min(amax.x, bmax.x), Mathf.Max(amin.y, bmin.y) + Mathf.Min(amax.y, bmax.y)) * 0.5f;
                     Vector2 relative = body.velocity - (otherBody != null ? otherBody.velocity : Vector2.zero);
-                    Hit(mine.gameObject, new Collision2D(other, point, relative));
-                    Hit(other.gameObject, new Collision2D(mine, point, -relative));
+                    mine.gameObject.Send("OnCollisionEnter2D", new Collision2D(other, point, relative));
+                    other.gameObject.Send("OnCollisionEnter2D", new Collision2D(mine, point, -relative));
                 }
         }
+
+        // whether two boxes (min and max corners) meet
+        static bool Meet(Vector2 amin, Vector2 amax, Vector2 bmin, Vector2 bmax)
+            => amin.x <= bmax.x && amax.x >= bmin.x && amin.y <= bmax.y && amax.y >= bmin.y;
 
         static Rigidbody2D BodyOf(Collider2D collider)
         {
             for (var t = collider.transform; t != null; t = t.parent)
-                if (t.GetComponent<Rigidbody2D>() != null) return t.GetComponent<Rigidbody2D>();
+            {
+                var body = t.GetComponent<Rigidbody2D>();
+                if (body != null) return body;
+            }
             return null;
-        }
-
-        static void Hit(GameObject target, Collision2D collision)
-        {
-            foreach (var c in target.components.ToArray())
-                if (c is MonoBehaviour mb && !mb.destroyed) Messages.Invoke(mb, "OnCollisionEnter2D", collision);
         }
     }
 
