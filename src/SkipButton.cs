@@ -19,6 +19,11 @@ public class SkipButton : MonoBehaviour, IDragHandler {
 		trn.anchoredPosition = pos;
 	}
 
+	// Leaving the view stops the slide's coroutine, so the next Show or Hide may start another.
+	void OnDisable() {
+		moving = false;
+	}
+
 	public void OnDrag(PointerEventData data) {
 
 		if (data.delta.y > 1f) {
@@ -62,7 +67,7 @@ public class SkipButton : MonoBehaviour, IDragHandler {
 			trn.anchoredPosition = pos;
 			
 			yield return new WaitForEndOfFrame();
-			elapsedTime = Mathf.Min(duration, elapsedTime + Time.fixedUnscaledDeltaTime);
+			elapsedTime = Mathf.Min(duration, elapsedTime + Time.unscaledDeltaTime);
 		}
 
 		pos.y = targetY;

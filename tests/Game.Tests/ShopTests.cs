@@ -88,6 +88,12 @@ public class ShopTests
             Assert.Equal("1000", game.Posts("level_skipped").Single().Fields["level_id"]);
             Assert.Equal(1, TestGame.DB.GetLevelStats(1001).unlocked);
             Assert.Equal(1001, PlayerPrefs.GetInt("level_id"));
+
+            // left while it slides in, it still slides out at the next touch
+            game.Run("tap GameManager.RestartButtonTapped", "tap GameManager.RestartButtonTapped", "tap GameView.HomeButtonTapped",
+                "wait 1", "tap GameManager.PlayButtonTapped", "wait 1", "drag 324 1490 756 572", "wait 1");
+            Assert.False(skip.isShowing);
+            Assert.Equal(70f, skip.trn.anchoredPosition.y);
         }
     }
 
