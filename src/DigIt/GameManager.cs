@@ -1176,7 +1176,10 @@ public class GameManager : MonoBehaviour {
     {
         int error = json["error"].AsInt;
         Debug.Log("Did upload level:" + json.ToString());
-        levelData.level_id = json["level_id"].AsInt;
+        if (error == 0)
+        {
+            levelData.level_id = json["level_id"].AsInt;
+        }
         isUploading = false;
     }
 	private void OnApplicationFocus(bool inFocus){

@@ -174,6 +174,12 @@ public class SettingsTests
             Assert.False(post.ContainsKey("checksum"));
             Assert.Equal(2001, gm.levelData.level_id);
             Assert.False(gm.isUploading);
+
+            // a refused upload keeps the level's id
+            File.WriteAllText(Path.Combine(game.data, "server", "upload_level.json"), "{\"error\":1,\"level_id\":0}");
+            game.Run("tap GameManager.UploadLevel levelData", "wait 1");
+            Assert.Equal(2001, gm.levelData.level_id);
+            Assert.False(gm.isUploading);
         }
     }
 }
