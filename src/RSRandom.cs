@@ -69,7 +69,7 @@ return (float)Generate() / int.MaxValue;
 
 static uint Generate()
 {
-return seed = ( 16807 * seed ) % 2147483647;
+return seed = (uint)( ( 16807UL * seed ) % 2147483647 );
 }
 
 public static int WeightedRandom( int min, int max, float gamma )

@@ -18,6 +18,18 @@ public class PlayTests
     static int Splitters() => UnityEngine.Object.FindObjectsOfType<SplitterScript>().Length;
 
     [Fact]
+    public void RandomDrawsFollowTheSeedPastWhereItsProductOutgrows32Bits()
+    {
+        // each draw multiplies the seed by 16807 modulo 2^31 - 1 (the boards' texture offsets); SetSeed takes the first step
+        RSRandom.SetSeed(1);
+        long seed = 16807;
+        for (int i = 0; i < 3; i++) {
+            seed = seed * 16807 % int.MaxValue;
+            Assert.Equal((float)seed / int.MaxValue, RSRandom.Value());
+        }
+    }
+
+    [Fact]
     public void PlayOpensThePlayersLevelWithItsNameAndSolutions()
     {
         using (TestGame game = new TestGame()) {
