@@ -23,6 +23,7 @@ public class Obstacle {
         height = template.height;
         
         length = template.length;
+        radius = template.radius;
         rotation = template.rotation;
     }
 }

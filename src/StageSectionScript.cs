@@ -60,6 +60,7 @@ public class StageSectionScript : MonoBehaviour
                 if (stats != null)
                 {
                     stats = GameManager.instance.localDB.GetOrCreateLevelStats(level.id);
+                    stats.unlocked = 1;
                 }
                 Debug.Log("Unlock first level in next stage");
                 GameManager.instance.localDB.UnlockLevel(level.id);

@@ -109,7 +109,7 @@ public class StarParticle : MonoBehaviour {
 			transform.localScale = Vector3.one * size;
 			
 			yield return new WaitForEndOfFrame();
-			elapsedTime = Mathf.Min(duration, elapsedTime + Time.deltaTime);
+			elapsedTime = Mathf.Min(duration, elapsedTime + Time.unscaledDeltaTime);
 		}
 		
 		Destroy(gameObject);

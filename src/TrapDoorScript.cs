@@ -86,7 +86,7 @@ public class TrapDoorScript : ObstacleScript {
 			Debug.Log ("here");
 			
 			Vector2 offset = new Vector2 (-12f, 0f);
-			body.AddForceAtPosition (GameGlobals.bombForce * diff.normalized / dist, offset, ForceMode2D.Impulse);
+			body.AddForceAtPosition (GameGlobals.bombForce * diff.normalized / dist, (Vector2)transform.position + offset, ForceMode2D.Impulse);
 		}
 	}
 }
