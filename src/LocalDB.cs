@@ -174,7 +174,7 @@ public class LocalDB
             
             while (!www.isDone) {}; // Wait for the file to be read.
             Debug.Log("LocalDB: db loaded");
-            if (www.bytes != null) {
+            if (www.bytes != null && www.bytes.Length > 0) {
                 Debug.Log("LocalDB: bytes:"+www.bytes.Length);
                 try
                 {
@@ -1176,7 +1176,7 @@ public class LocalDB
         if (currentAlert["ok_url"] != null)
         {
             Application.OpenURL(currentAlert["ok_url"]);
-            if (currentAlert["required"] == 1)
+            if (currentAlert["required"].AsInt == 1)
             {
                 Application.Quit();
             }
@@ -1185,7 +1185,7 @@ public class LocalDB
 
     public void UnlockSolution(int level_id)
     {
-        LevelStats lstats = GetLevelStats(level_id);
+        LevelStats lstats = GetOrCreateLevelStats(level_id);
         if (lstats != null && lstats.solution_unlocked == 0)
         {
             lstats.solution_unlocked = 1;
