@@ -255,7 +255,7 @@ public class BallScript : MonoBehaviour {
 			yield return new WaitForEndOfFrame();
  
 			//advance timer
-			elapsedTime = Mathf.Min(duration, elapsedTime+Time.fixedUnscaledDeltaTime);
+			elapsedTime = Mathf.Min(duration, elapsedTime+Time.unscaledDeltaTime);
 		}
 		
 		rollSource.volume = 0f;		
@@ -283,7 +283,7 @@ public class BallScript : MonoBehaviour {
 			yield return new WaitForEndOfFrame();
  
 			//advance timer
-			elapsedTime = Mathf.Min(duration, elapsedTime+Time.fixedUnscaledDeltaTime);
+			elapsedTime = Mathf.Min(duration, elapsedTime+Time.unscaledDeltaTime);
 		}
 		
 		scaleObject.localScale = Vector3.one;

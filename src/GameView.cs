@@ -31,15 +31,17 @@ public class GameView : ViewScript {
             AdsManager.instance.rewardBasedVideoLoaded) {
 
             // A returned ID of 0 ends the check here, and the unsolved-level check below does the
-            // same. These early returns neither show nor hide the skip button, so it keeps
-            // whatever state it already had.
+            // same. These early returns hide the skip button, as it is offered only for an
+            // unsolved next level.
             int nextLevelID = GameManager.instance.localDB.FindNextLevelIDInStage(GameManager.instance.playerData.level_id, true);
             if(nextLevelID == 0) {
+                skipButton.Hide();
                 return;
             }
             Debug.Log("nextlevelID:"+nextLevelID);
             var levelStats = GameManager.instance.localDB.GetLevelStats(nextLevelID);
             if(levelStats != null && levelStats.solved != 0) {
+                skipButton.Hide();
                 return;
             }
 

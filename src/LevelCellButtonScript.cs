@@ -71,7 +71,7 @@ public class LevelCellButtonScript : MonoBehaviour {
             } else {
                 GameManager.instance.localDB.LockLevel (level_id);
             }
-            UpdateCell (true, false);
+            UpdateCell (stats == null || stats.unlocked == 0, false);
         } else {
             if (unlocked) {
                 UIManager.instance.LevelCellTapped (this);

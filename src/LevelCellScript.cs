@@ -135,9 +135,9 @@ public class LevelCellScript : LevelCellButtonScript
             float size = RSLerp.EaseInOutCubic(startSize, endSize, elapsedTime, duration);
             transform.localScale = Vector3.one * size;
             yield return new WaitForEndOfFrame();
-            // Time advances by Time.fixedUnscaledDeltaTime each frame, so Time.timeScale does not
+            // Time advances by Time.unscaledDeltaTime each frame, so Time.timeScale does not
             // affect it.
-            elapsedTime = Mathf.Min(duration, elapsedTime + Time.fixedUnscaledDeltaTime);
+            elapsedTime = Mathf.Min(duration, elapsedTime + Time.unscaledDeltaTime);
         }
         // The loop exits before drawing the last step, so the end scale is set exactly here.
         transform.localScale = Vector3.one * endSize;
@@ -157,7 +157,7 @@ public class LevelCellScript : LevelCellButtonScript
             float size = RSLerp.EaseInOutCubic(startSize, endSize, elapsedTime, duration);
             transform.localScale = Vector3.one * size;
             yield return new WaitForEndOfFrame();
-            elapsedTime = Mathf.Min(duration, elapsedTime + Time.fixedUnscaledDeltaTime);
+            elapsedTime = Mathf.Min(duration, elapsedTime + Time.unscaledDeltaTime);
         }
         transform.localScale = Vector3.one * endSize;
     }

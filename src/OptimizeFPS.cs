@@ -77,6 +77,7 @@ public class OptimizeFPS : MonoBehaviour
 		GameObject UIManager = GameObject.Find("Game Manager/UI Manager");
 		if (UIManager==null){
 			Debug.Log ("UI Manager not found");
+			Destroy(UItextGO);
 			return null;
 		}
 		UItextGO.transform.SetParent(UIManager.transform);

@@ -63,6 +63,7 @@ public class StageScript : MonoBehaviour
             illustration.gameObject.SetActive(false);
         } else {
             stageBody.text = string.Empty;
+            illustration.gameObject.SetActive(true);
         }
 
         IEnumerable<LocalDB.Level> levels = GameManager.instance.localDB.GetStageLevels(stage_id);
