@@ -684,7 +684,7 @@ public class GameManager : MonoBehaviour {
         List<IntPoint> path = new List<IntPoint>(collider.points.Length);
         foreach (Vector2 p in collider.points)
         {
-            path.Add(new IntPoint((double)(scale * (pos.x + scaleUp * p.x)), (double)(scale * (pos.y + scaleUp * p.y))));
+            path.Add(new IntPoint(scale * (pos.x + scaleUp * p.x), scale * (pos.y + scaleUp * p.y)));
         }
         return path;
     }
@@ -775,28 +775,28 @@ public class GameManager : MonoBehaviour {
         List<IntPoint> path = new List<IntPoint>(steps);
         for (int i = 0; i < steps; i++)
         {
-            float cc = ((float)Mathf.PI * i) / steps + angle + (float)Mathf.PI / 2f;
-            path.Add(new IntPoint((double)(scale * fromPos.x + radius * Mathf.Cos(cc)), (double)(scale * fromPos.y + radius * Mathf.Sin(cc))));
+            float cc = (Mathf.PI * i) / steps + angle + Mathf.PI / 2f;
+            path.Add(new IntPoint(scale * fromPos.x + radius * Mathf.Cos(cc), scale * fromPos.y + radius * Mathf.Sin(cc)));
         }
         for (int i = 0; i < steps; i++)
         {
-            float cc = ((float)Mathf.PI * i) / steps + angle + 3f * (float)Mathf.PI / 2f;
-            path.Add(new IntPoint((double)(scale * toPos.x + radius * Mathf.Cos(cc)), (double)(scale * toPos.y + radius * Mathf.Sin(cc))));
+            float cc = (Mathf.PI * i) / steps + angle + 3f * Mathf.PI / 2f;
+            path.Add(new IntPoint(scale * toPos.x + radius * Mathf.Cos(cc), scale * toPos.y + radius * Mathf.Sin(cc)));
         }
         return path;
     }
     private List<IntPoint> GetCutterBoxPath(Vector2 pos, Vector2 size, float angle)
     {
-        angle = angle * (1f / 57.29578f);
+        angle = angle * Mathf.Deg2Rad;
         List<IntPoint> path = new List<IntPoint>(4);
-        path.Add(new IntPoint((double)(scale * (pos.x + 0.5f * size.x * Mathf.Cos(angle) - 0.5f * size.y * Mathf.Sin(angle))),
-            (double)(scale * (pos.y + 0.5f * size.x * Mathf.Sin(angle) + 0.5f * size.y * Mathf.Cos(angle)))));
-        path.Add(new IntPoint((double)(scale * (pos.x - 0.5f * size.x * Mathf.Cos(angle) - 0.5f * size.y * Mathf.Sin(angle))),
-            (double)(scale * (pos.y - 0.5f * size.x * Mathf.Sin(angle) + 0.5f * size.y * Mathf.Cos(angle)))));
-        path.Add(new IntPoint((double)(scale * (pos.x - 0.5f * size.x * Mathf.Cos(angle) + 0.5f * size.y * Mathf.Sin(angle))),
-            (double)(scale * (pos.y - 0.5f * size.x * Mathf.Sin(angle) - 0.5f * size.y * Mathf.Cos(angle)))));
-        path.Add(new IntPoint((double)(scale * (pos.x + 0.5f * size.x * Mathf.Cos(angle) + 0.5f * size.y * Mathf.Sin(angle))),
-            (double)(scale * (pos.y + 0.5f * size.x * Mathf.Sin(angle) - 0.5f * size.y * Mathf.Cos(angle)))));
+        path.Add(new IntPoint(scale * (pos.x + 0.5f * size.x * Mathf.Cos(angle) - 0.5f * size.y * Mathf.Sin(angle)),
+            scale * (pos.y + 0.5f * size.x * Mathf.Sin(angle) + 0.5f * size.y * Mathf.Cos(angle))));
+        path.Add(new IntPoint(scale * (pos.x - 0.5f * size.x * Mathf.Cos(angle) - 0.5f * size.y * Mathf.Sin(angle)),
+            scale * (pos.y - 0.5f * size.x * Mathf.Sin(angle) + 0.5f * size.y * Mathf.Cos(angle))));
+        path.Add(new IntPoint(scale * (pos.x - 0.5f * size.x * Mathf.Cos(angle) + 0.5f * size.y * Mathf.Sin(angle)),
+            scale * (pos.y - 0.5f * size.x * Mathf.Sin(angle) - 0.5f * size.y * Mathf.Cos(angle))));
+        path.Add(new IntPoint(scale * (pos.x + 0.5f * size.x * Mathf.Cos(angle) + 0.5f * size.y * Mathf.Sin(angle)),
+            scale * (pos.y + 0.5f * size.x * Mathf.Sin(angle) - 0.5f * size.y * Mathf.Cos(angle))));
         return path;
     }
     private void CutRoundedCorner(Vector2 pos, float radius, int angle)
@@ -813,8 +813,8 @@ public class GameManager : MonoBehaviour {
                 List<IntPoint> path = new List<IntPoint>(steps + 1);
                 for (int i = 0; i < steps; i++)
                 {
-                    float cc = ((float)Mathf.PI * 0.5f * i) / steps + startAngle;
-                    path.Add(new IntPoint((double)(scale * pos.x + radius * Mathf.Cos(cc)), (double)(scale * pos.y + radius * Mathf.Sin(cc))));
+                    float cc = (Mathf.PI * 0.5f * i) / steps + startAngle;
+                    path.Add(new IntPoint(scale * pos.x + radius * Mathf.Cos(cc), scale * pos.y + radius * Mathf.Sin(cc)));
                 }
                 if (angle == 0)
                 {
@@ -923,7 +923,7 @@ public class GameManager : MonoBehaviour {
 		{
 			float cc = (Mathf.PI * 2 * i) / steps + Mathf.PI / 2f;
             float rnd = 1;
-			path.Add(new IntPoint( (double)(scale * fromPos.x + rnd*((i%2) == 0 ? outerRadius : innerRadius) * Mathf.Cos(cc)), (double)(scale * fromPos.y + rnd * ((i % 2) == 0 ? outerRadius : innerRadius) * Mathf.Sin(cc))));
+			path.Add(new IntPoint( scale * fromPos.x + rnd*((i%2) == 0 ? outerRadius : innerRadius) * Mathf.Cos(cc), scale * fromPos.y + rnd * ((i % 2) == 0 ? outerRadius : innerRadius) * Mathf.Sin(cc)));
 
 		}
         UnityEngine.Random.state = s;
