@@ -612,7 +612,7 @@ public class GameManager : MonoBehaviour {
             {
                 float diff = 0f;
                 toPos = dragList[solutionDragIndex].ToVector2();
-                for (int qq = 0; diff < 3f && solutionDragIndex < dragList.Count && qq < 10000; qq++)
+                for (int step = 0; diff < 3f && solutionDragIndex < dragList.Count && step < 10000; step++)
                 {
                     Vector2 tempPosA = dragList[solutionDragIndex].ToVector2();
                     Vector2 tempPosB = tempPosA;
@@ -633,7 +633,7 @@ public class GameManager : MonoBehaviour {
                     }
                     else
                     {
-                        if (qq == 0)
+                        if (step == 0)
                         {
                             return;// not moving on
                         }
@@ -702,13 +702,13 @@ public class GameManager : MonoBehaviour {
 		// plot solution
 		if (isRecordingSolution && touchingFingers == 0) {
             // record sequence of positions
-            SolutionPlaybackFrame fa = new SolutionPlaybackFrame();
+            SolutionPlaybackFrame frame = new SolutionPlaybackFrame();
             
-            obstaclesParent.BroadcastMessage("RecordChanges", fa, SendMessageOptions.DontRequireReceiver);
-            ballsParent.BroadcastMessage("RecordChanges", fa);
-            if (fa.pList.Count > 0)
+            obstaclesParent.BroadcastMessage("RecordChanges", frame, SendMessageOptions.DontRequireReceiver);
+            ballsParent.BroadcastMessage("RecordChanges", frame);
+            if (frame.pList.Count > 0)
             {
-                playbackFrames.Add(fa);
+                playbackFrames.Add(frame);
             }
 		}
 		if (isRecordingSolution) {
@@ -883,12 +883,12 @@ public class GameManager : MonoBehaviour {
         }
         if (animated)
         {
-            int tempNum = Mathf.CeilToInt(slicedArea * 0.25f);
-            if (tempNum > 0)
+            int amount = Mathf.CeilToInt(slicedArea * 0.25f);
+            if (amount > 0)
             {
                 GameObject splitter = GameObject.Instantiate(PrefabManager.instance.getPrefab("Splitter"), cutPosition, Quaternion.identity) as GameObject;
                 SplitterScript splitterScript = splitter.GetComponent<SplitterScript>();
-                splitterScript.Init(tempNum, radius, theme.texture);
+                splitterScript.Init(amount, radius, theme.texture);
                 sandLoopSource.transform.position = cutPosition;
                 StopCoroutine("SandLoop");
                 StartCoroutine("SandLoop");
