@@ -125,13 +125,13 @@ public class SplitterScript : MonoBehaviour {
             {
                 part = Instantiate(prefab);
             }
-            float r = Random.value * 360f;
-            float r2 = RSLerp.EaseOutQuad(1f, radius, Random.value, 1f);
+            float angle = Random.value * 360f;
+            float distance = RSLerp.EaseOutQuad(1f, radius, Random.value, 1f);
             // Depth offset of 5 ± randomness/2, which gives a value between 0.5 and 9.5.
-            float r3 = 5f + Random.Range(-randomness/2f, randomness/2f);
+            float depth = 5f + Random.Range(-randomness/2f, randomness/2f);
             part.transform.SetParent(transform);
-            part.transform.eulerAngles = Vector3.forward * r;
-            part.transform.localPosition = (Vector3.right * RSMath.Cos(r) * r2) + (Vector3.up * RSMath.Sin(r) * r2) + (Vector3.forward * r3);
+            part.transform.eulerAngles = Vector3.forward * angle;
+            part.transform.localPosition = (Vector3.right * RSMath.Cos(angle) * distance) + (Vector3.up * RSMath.Sin(angle) * distance) + (Vector3.forward * depth);
             part.Init(Random.Range(0.2f, 1f), Random.Range(1f, 2f), texture);
         }
     }
