@@ -74,13 +74,13 @@ public class OptimizeFPS : MonoBehaviour
 	
 	private Text CreateText(Transform canvas_transform, float x, float y, string text_to_print, int font_size, Color text_color){
 		GameObject UItextGO = new GameObject("Text2");
-		GameObject UIManager = GameObject.Find("Game Manager/UI Manager");
-		if (UIManager==null){
+		GameObject uiManager = GameObject.Find("Game Manager/UI Manager");
+		if (uiManager==null){
 			Debug.Log ("UI Manager not found");
 			Destroy(UItextGO);
 			return null;
 		}
-		UItextGO.transform.SetParent(UIManager.transform);
+		UItextGO.transform.SetParent(uiManager.transform);
 		RectTransform trans = UItextGO.AddComponent<RectTransform>();
 		trans.sizeDelta = new Vector2(80, 30);
 		trans.localPosition = new Vector3(0,0,0);
@@ -91,16 +91,16 @@ public class OptimizeFPS : MonoBehaviour
 		trans.anchoredPosition = new Vector2(1, 0);
 		trans.pivot = new Vector2(.5f, .5f);
 		
-		Text trueValue = UItextGO.AddComponent<Text>();
-		trueValue.text = text_to_print;
-		trueValue.fontSize = font_size;
-		trueValue.alignment = TextAnchor.UpperRight;
-		trueValue.GetComponent<Text>().font = Resources.GetBuiltinResource(typeof(Font), "Arial.ttf") as Font;
-		trueValue.color = text_color;
-		trueValue.name="DebugFPS";
+		Text uiText = UItextGO.AddComponent<Text>();
+		uiText.text = text_to_print;
+		uiText.fontSize = font_size;
+		uiText.alignment = TextAnchor.UpperRight;
+		uiText.GetComponent<Text>().font = Resources.GetBuiltinResource(typeof(Font), "Arial.ttf") as Font;
+		uiText.color = text_color;
+		uiText.name="DebugFPS";
 		
 		UItextGO.layer = LayerMask.NameToLayer("UI");
 		
-		return trueValue;
+		return uiText;
 	}
 }
