@@ -145,7 +145,7 @@ public class LocalDB
         streamingPath = string.Format("Assets/StreamingAssets/{0}", databaseName);
         persistentPath = string.Format("{0}/{1}", Application.persistentDataPath, databaseName);
 
-        bool wasCopiedFromServer = false;
+        bool wasCopiedFromStreamingAssets = false;
         device_type = 2;
         
         persistentPath = Application.persistentDataPath + "/" + databaseName;
@@ -167,7 +167,7 @@ public class LocalDB
         Debug.Log("LocalDB: PersistentPath:"+persistentPath);
         if (!File.Exists(persistentPath))
         {
-            wasCopiedFromServer = true;
+            wasCopiedFromStreamingAssets = true;
             Debug.Log("LocalDB: db was not in persistentPath, copy now!");
             
             WWW www = new WWW(streamingPath);
@@ -204,7 +204,7 @@ public class LocalDB
         _connection = new SQLiteConnection(persistentPath, SQLite4Unity3d.SQLiteOpenFlags.ReadWrite | SQLite4Unity3d.SQLiteOpenFlags.Create, false);
         
 
-		if(wasCopiedFromServer)
+		if(wasCopiedFromStreamingAssets)
 		{
             // we want them to sync because default solving is do not sync
 
